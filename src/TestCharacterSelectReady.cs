@@ -1,0 +1,70 @@
+using System;
+using Unity.Netcode;
+using Unity.Services.Lobbies;
+using UnityEngine;
+
+public class TestCharacterSelectReady : NetworkBehaviour
+{
+    public static TestCharacterSelectReady Instans { private set; get; }
+
+    public NetworkVariable<int> playerNum;
+
+    public NetworkVariable<int> readyPlayer;
+
+    public event EventHandler OnReadyChange;
+
+    private void Awake()
+    {
+        Instans = this;
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // Writing the variable before Spawn sets its initial value; the count is a snapshot and
+        // UpdatePlayerNum must be called when it changes.
+        playerNum.Value = NetworkManager.Singleton.ConnectedClientsIds.Count;
+        GetComponent<NetworkObject>().Spawn(false);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        Debug.Log(readyPlayer.Value);  
+    }
+
+    [ServerRpc]
+    public void SetPlayerReadyServerRpc()
+    {
+        // Counts ready requests, not distinct players, so repeated calls from one client push it
+        // up.
+        readyPlayer.Value++;
+
+        CheckPlayerReady();
+
+    }
+
+    [Rpc(SendTo.ClientsAndHost)]
+    public void SetPlayerNotReadyRpc()
+    {
+        // Sent to clients and host, so each receiver writes the variable, not only the server.
+        readyPlayer.Value--;
+    }
+
+    public void UpdatePlayerNum()
+    {
+        playerNum.Value = NetworkManager.Singleton.ConnectedClientsIds.Count;
+    }
+
+
+    void CheckPlayerReady()
+    {
+        // Uses >= so an overshooting count still starts the match.
+        if (readyPlayer.Value >= playerNum.Value)
+        {
+            GameLobby.Instance.DeleteRoom();
+            Loader.LoadNetwork(Loader.Scene.Game);
+        }
+    }
+
+}
