@@ -26,6 +26,24 @@ public class CharacterSelectReady : NetworkBehaviour
         playerReadyDictionary = new Dictionary<ulong, bool>();
     }
 
+    public override void OnNetworkSpawn()
+    {
+        if (IsServer)
+        {
+            GameMultyPlayer.Instance.OnPlayerDataNetworkListChanged += GameMultyPlayer_OnPlayerDataNetworkListChanged;
+        }
+    }
+
+    private void GameMultyPlayer_OnPlayerDataNetworkListChanged(object sender, EventArgs e)
+    {
+        CheckPlayerReady();
+    }
+
+    private void OnDestroy()
+    {
+        GameMultyPlayer.Instance.OnPlayerDataNetworkListChanged -= GameMultyPlayer_OnPlayerDataNetworkListChanged;
+    }
+
     public void SetPlayerReady()
     {
         Debug.Log("SetPalyerReady");

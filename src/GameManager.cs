@@ -67,8 +67,8 @@ public class GameManager : NetworkBehaviour
 
     /// <summary>
     /// Coroutine: shows the winning team, freezes and repositions the local player, then after 5
-    /// seconds loads the Final scene once either team reaches maxScore. Requires localPlayer to be
-    /// set.
+    /// seconds lets it move again, or loads the Final scene once either team reaches maxScore.
+    /// Requires localPlayer to be set.
     /// </summary>
     public IEnumerator AddScore(Team team)
     {
@@ -107,6 +107,10 @@ public class GameManager : NetworkBehaviour
 
             Loader.Load(Loader.Scene.Final);
             GameUI.Instance.EnableCursor();
+        }
+        else
+        {
+            localPlayer.GetComponent<PlayerMovement>().SetCanMove(true);
         }
     }
 

@@ -21,4 +21,10 @@ public partial struct PlayerData : IEquatable<PlayerData>, INetworkSerializable
         serializer.SerializeValue(ref playerId);
         serializer.SerializeValue(ref playerTeam);
     }
+
+    public bool Equals(PlayerData other)
+    {
+        return clientId == other.clientId && bodyId == other.bodyId && isReady == other.isReady &&
+            playerName == other.playerName && playerId == other.playerId && playerTeam == other.playerTeam;
+    }
 }

@@ -30,6 +30,18 @@ public partial class Power : NetworkBehaviour
 		}
 	}
 
+	[ServerRpc(RequireOwnership = false)]
+	private void AddScoreServerRpc(Team team)
+	{
+		AddScoreClientRpc(team);
+	}
+
+	[ClientRpc]
+	private void AddScoreClientRpc(Team team)
+	{
+		GameManager.Instance.StartCoroutine(GameManager.Instance.AddScore(team));
+	}
+
 	public Vector3 GetSpawnPosition()
 	{
 		// The int overload of Random.Range excludes its maximum, so the index is 0..Count-1. The

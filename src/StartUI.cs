@@ -78,5 +78,6 @@ public class StartUI : NetworkBehaviour
 
     void SetNickName(string inputNickName)
     {
+        GameMultyPlayer.Instance.SetPlayerName(inputNickName);
     }
 }

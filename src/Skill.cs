@@ -1,0 +1,7 @@
+public enum Skill
+{
+    None,
+    Ninja,
+    Clon,
+    Faster
+}
