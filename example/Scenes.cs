@@ -183,7 +183,7 @@ public static class Scenes
         GameObject camera = At(Go("LocoCamera", head.transform, typeof(Camera), typeof(AudioListener)).transform, 0, 1.6f, -3).gameObject;
         camera.GetComponent<Camera>().enabled = false;
         camera.GetComponent<AudioListener>().enabled = false;
-        Go("SetSkill", player.transform).AddComponent<SetSkill>();
+        Add<SetSkill>(Go("SetSkill", player.transform), "skill", Skill.Ninja);
         Transform groundCheck = Go("GroundCheck", player.transform).transform;
         var ui = Add<PlayerUIManager>(player, "T_nickName", Txt("T_nickName", player.transform));
         var visual = Add<PlayerVisual>(player, "body", body.transform);
@@ -248,6 +248,7 @@ public static class Scenes
         Txt("T_Warring", warning.transform);
         Add<StartUI>(Ui("StartUI", canvas), "B_Host", Btn("B_Host", canvas), "B_Client", Btn("B_Client", canvas),
             "P_Warring", warning, "input_PlayerName", Field("Input_PlayerName", canvas));
+        Go("RelayManager", null, typeof(RelayManager));
         Go("TestCharacterSelectReady", null, typeof(NetworkObject), typeof(TestCharacterSelectReady));
         GameObject test = Go("Test", null, typeof(Test));
         Mesh<MeshRenderer>("TestMesh0", test.transform);
