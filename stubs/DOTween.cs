@@ -47,7 +47,7 @@ namespace DG.Tweening
                     continue;
                 }
                 t.elapsed += Time.deltaTime;
-                if (t.elapsed >= t.duration)
+                if (t.elapsed >= t.duration - 1e-4f)
                 {
                     tweens.Remove(t);
                     t.setter(t.to);
