@@ -13,8 +13,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] private List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             foreach (UnityAction call in calls.ToArray()) call();
@@ -26,8 +24,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] private List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
@@ -73,22 +69,7 @@ namespace UnityEngine.UI
 
     public class Toggle : MonoBehaviour
     {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] private bool m_IsOn;
-        public bool isOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn;
     }
 
     public class Slider : MonoBehaviour
