@@ -73,7 +73,10 @@ public class Runner
                 if (button.interactable) button.onClick.Invoke(); else Print(w[1] + " is not interactable");
                 break;
             case "type": Get<TMP_InputField>(w[1]).text = rest; break;
-            case "enter": Get<TMP_InputField>(w[1]).onEndEdit.Invoke(Get<TMP_InputField>(w[1]).text); break;
+            case "enter":
+                TMP_InputField field = Get<TMP_InputField>(w[1]);
+                field.onEndEdit.Invoke(field.text);
+                break;
             case "toggle": Get<Toggle>(w[1]).isOn = w[2] == "on"; break;
             case "slide": Get<Slider>(w[1]).value = F(w[2]); break;
             case "hover":

@@ -165,7 +165,6 @@ public class GameMultyPlayer : NetworkBehaviour
     public void KickPlayer(ulong clientId)
     {
         NetworkManager.Singleton.DisconnectClient(clientId);
-        NetworkManager_Server_OnClientDisconnectCallback(clientId);
     }
 
     private int GetPlayerDataIndexFromClientId(ulong clientId)
