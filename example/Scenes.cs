@@ -103,12 +103,7 @@ public static class Scenes
 
     static void BuildLobby()
     {
-        Transform assets = Assets();
-        Go("NetworkManager", null, typeof(NetworkManager), typeof(UnityTransport));
-        GameObject multyPlayer = Go("GameMultyPlayer", null, typeof(NetworkObject));
-        var bodies = Enumerable.Range(0, BodyCount).Select(i => Go("Body" + i, assets).Also(b => Mesh<SkinnedMeshRenderer>("Mesh", b.transform))).ToList();
-        Add<GameMultyPlayer>(multyPlayer, "playerBodyList", bodies,
-            "playerAvatarList", Enumerable.Range(0, BodyCount).Select(i => new Avatar { name = "Avatar" + i }).ToList());
+        Network(Assets());
         Go("GameLobby", null, typeof(GameLobby));
         MainCamera();
 
@@ -131,6 +126,16 @@ public static class Scenes
             "lobbyContainer", container, "lobbyTemplate", template.transform, "T_Noroomfound", Txt("T_Noroomfound", list, "no room found").gameObject);
         GameObject connecting = Ui("ConnectingUI", canvas, typeof(ConnectingUI));
         Txt("T_Connecting", connecting.transform, "Connecting...");
+    }
+
+    // The network and the players' data, which live on from the scene that holds them.
+    static void Network(Transform assets)
+    {
+        Go("NetworkManager", null, typeof(NetworkManager), typeof(UnityTransport));
+        GameObject multyPlayer = Go("GameMultyPlayer", null, typeof(NetworkObject));
+        var bodies = Enumerable.Range(0, BodyCount).Select(i => Go("Body" + i, assets).Also(b => Mesh<SkinnedMeshRenderer>("Mesh", b.transform))).ToList();
+        Add<GameMultyPlayer>(multyPlayer, "playerBodyList", bodies,
+            "playerAvatarList", Enumerable.Range(0, BodyCount).Select(i => new Avatar { name = "Avatar" + i }).ToList());
     }
 
     static void BuildRoom()
@@ -176,24 +181,30 @@ public static class Scenes
     {
         GameObject player = Go("Player", assets, typeof(NetworkObject), typeof(CharacterController), typeof(PlayerInput));
         player.tag = "Player";
-        Transform whole = Go("WholeBody", player.transform).transform;
-        GameObject body = Go("Body", whole, typeof(Animator));
+        // The player root is the WholeBody that looking turns; SkillManager copies its first grandchild as the model.
+        GameObject body = Go("Body", Go("Model", player.transform).transform, typeof(Animator));
         Mesh<SkinnedMeshRenderer>("Mesh", body.transform);
-        GameObject head = Go("Haed", whole);
-        GameObject camera = At(Go("LocoCamera", head.transform, typeof(Camera), typeof(AudioListener)).transform, 0, 1.6f, -3).gameObject;
-        camera.GetComponent<Camera>().enabled = false;
-        camera.GetComponent<AudioListener>().enabled = false;
+        GameObject head = Go("Haed", player.transform);
+        GameObject camera = LocoCamera(head.transform);
         Add<SetSkill>(Go("SetSkill", player.transform), "skill", Skill.Ninja);
         Transform groundCheck = Go("GroundCheck", player.transform).transform;
         var ui = Add<PlayerUIManager>(player, "T_nickName", Txt("T_nickName", player.transform));
         var visual = Add<PlayerVisual>(player, "body", body.transform);
         var value = Add<PlayerValue>(player, "playerUI", ui, "playerVisual", visual, "T_Power", Txt("T_Power", player.transform), "maxFalling", -10f);
-        var movement = Add<PlayerMovement>(player, "Haed", head, "Body", body, "WholeBody", whole.gameObject, "groundCheck", groundCheck);
+        var movement = Add<PlayerMovement>(player, "Haed", head, "Body", body, "WholeBody", player, "groundCheck", groundCheck);
         Add<PlayerAnimation>(player, "playerValue", value, "playerMovement", movement, "animator", body.GetComponent<Animator>());
         player.AddComponent<Player_Input>();
         Add<SkillManager>(player, "body", body);
         camera.AddComponent<LocoCameraManager>();
         return player;
+    }
+
+    static GameObject LocoCamera(Transform head)
+    {
+        GameObject camera = At(Go("LocoCamera", head, typeof(Camera), typeof(AudioListener)).transform, 0, 1.6f, -3).gameObject;
+        camera.GetComponent<Camera>().enabled = false;
+        camera.GetComponent<AudioListener>().enabled = false;
+        return camera;
     }
 
     static void BuildGame()
@@ -242,6 +253,11 @@ public static class Scenes
     static void BuildTest()
     {
         Transform assets = Assets();
+        // On its own the scene holds the network too; opened after the Lobby, it uses the one kept from there.
+        if (NetworkManager.Singleton == null)
+        {
+            Network(assets);
+        }
         MainCamera();
         Transform canvas = Ui("Canvas", null).transform;
         GameObject warning = Ui("P_Warring", assets);
@@ -257,9 +273,12 @@ public static class Scenes
         Mesh<MeshRenderer>("ChildMesh", childs.transform);
         Mesh<MeshRenderer>("DissolveOffest", null).gameObject.AddComponent<DissolveOffest>();
         Add<Follow>(Go("Follow"), "speed", 1f, "height", 2f);
-        GameObject player = Object.Instantiate(PlayerPrefab(assets));
-        player.name = "TestPlayer";
-        player.AddComponent<Rigidbody>();
+        // Not a networked player: only what TeastMove and its Player_Input use.
+        GameObject player = Go("TestPlayer", null, typeof(Rigidbody), typeof(PlayerInput));
+        GameObject head = Go("Haed", player.transform);
+        Add<PlayerMovement>(player, "Haed", head, "WholeBody", player);
+        LocoCamera(head.transform).AddComponent<LocoCameraManager>();
+        player.AddComponent<Player_Input>();
         player.AddComponent<TeastMove>();
     }
 }

@@ -46,8 +46,10 @@ public class MatchTests : GameTest
         Assert.Equal(50f, Obj("Ann/Haed").transform.localEulerAngles.x, 2);
         Do("mouse 0 100");
         Assert.Equal(270f, Obj("Ann/Haed").transform.localEulerAngles.x, 1);
-        Do("mouse 1 0");
-        Assert.Equal(5f, Obj("Ann/WholeBody").transform.localEulerAngles.y, 2);
+        Do("mouse 18 0", "move 0 1", "wait 1");
+        Assert.Equal(90f, Obj("Ann").transform.eulerAngles.y, 2);
+        Assert.Equal(start.x + 10, Where.x, 1);
+        Assert.Equal(start.z + 25, Where.z, 1);
     }
 
     [Fact]

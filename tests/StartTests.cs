@@ -34,10 +34,11 @@ public class StartTests : GameTest
     string[] Warnings() => EngineHost.Objects().Where(o => o.name == "T_Warring").Select(o => o.GetComponent<TMPro.TMP_Text>().text).ToArray();
 
     [Fact]
-    public void DirectPanelChecksTheNameThenHosts()
+    public void DirectPanelChecksTheNameThenHostsOrJoins()
     {
-        ToLobby();
-        Do("load Test", "click B_Host");
+        Do("load Test");
+        int thrown = EngineHost.ExceptionCount;
+        Do("click B_Host");
         Assert.Equal(new[] { "Please enter anick name" }, Warnings());
         Do("click B_Client");
         Assert.Contains("Please enter nick name", Warnings());
@@ -48,9 +49,13 @@ public class StartTests : GameTest
         Do("click B_Host");
         Assert.Equal(new[] { "Please shorten your name" }, Warnings());
         Assert.False(NetworkManager.Singleton.IsHost);
-        Do("type Input_PlayerName Bea", "click B_Host");
+        Do("type Input_PlayerName Bea", "click B_Host", "wait 0.5");
         Assert.Equal("Bea", GameMultyPlayer.Instance.GetPlayerName());
         Assert.True(NetworkManager.Singleton.IsHost);
+        Assert.False(Active("StartUI"));
+        Assert.Equal(thrown, EngineHost.ExceptionCount);
+        Do("call NetworkManager NetworkManager.Shutdown", "load Test", "type Input_PlayerName " + new string('a', 30), "click B_Client");
+        Assert.True(NetworkManager.Singleton.IsClient && !NetworkManager.Singleton.IsHost);
         Assert.False(Active("StartUI"));
     }
 }
