@@ -103,7 +103,7 @@ public class PlayerValue : NetworkBehaviour
         playerTeam.Value = GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerTeam;
         if(IsOwner)
         {
-            playerUI.SetNameUI(this.name);
+            playerUI.SetNameUI(GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerName);
         }
     }
 

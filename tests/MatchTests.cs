@@ -20,6 +20,7 @@ public class MatchTests : GameTest
         Assert.True(Obj("Ann").GetComponentInChildren<Camera>().enabled);
         Assert.Equal(Obj("Ann").GetComponentInChildren<Camera>().transform, GameManager.Instance.localPlayerCam);
         Assert.True(Active("Ann/T_Power"));
+        Assert.Equal("Ann", Text("Ann/T_nickName"));
         Assert.Equal(new[] { true, false, false }, new[] { 0, 1, 2 }.Select(i => Active("B_enemy" + i)));
         Assert.Equal(178f, Get<RectTransform>("EnemyBg").sizeDelta.x);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
