@@ -108,7 +108,7 @@ public class Runner
             case "stay": Find(w[1]).SendMessage("OnTriggerStay", Get<Collider>(w[2])); break;
             case "hit": Find(w[1]).SendMessage("OnControllerColliderHit", new ControllerColliderHit(Get<CharacterController>(w[1]), Get<Collider>(w[2]))); break;
             case "join": Join(w[1]); break;
-            case "as": NetworkManager.Singleton.AsClient(ulong.Parse(w[1]), () => Run(rest)); break;
+            case "as": NetworkManager.Singleton.AsClient(ulong.Parse(w[1]), () => Run(rest), true); break;
             case "drop": NetworkManager.Singleton.DropServer(); break;
             case "room": Room(w[1], w.Length > 2 && w[2] == "private"); break;
             case "load":

@@ -9,13 +9,13 @@ namespace Unity.Netcode;
 
 public class NetworkManager : MonoBehaviour {
 	public const ulong ServerClientId = 0;
-	internal static ulong? sender;
+	internal static ulong? sender, local;
 	ulong nextClientId = 1;
 	readonly List<ulong> clients = new();
 	internal readonly List<NetworkObject> spawned = new();
 	NetworkSceneManager sceneManager;
 	static NetworkManager() {
-		EngineHost.Resetting += () => { Singleton = null; sender = null; };
+		EngineHost.Resetting += () => { Singleton = null; sender = local = null; };
 		EngineHost.SceneLoaded += name => { if (Singleton) Singleton.SceneManager.Loaded(name); };
 	}
 	public static NetworkManager Singleton { get; private set; }
@@ -23,7 +23,7 @@ public class NetworkManager : MonoBehaviour {
 	public bool IsServer { get; private set; }
 	public bool IsClient { get; private set; }
 	public bool IsHost => IsServer;
-	public ulong LocalClientId { get; }
+	public ulong LocalClientId => local ?? ServerClientId;
 	public IReadOnlyList<ulong> ConnectedClientsIds => clients;
 	public event Action<ulong> OnClientConnectedCallback, OnClientDisconnectCallback;
 	internal static bool Warn(string m) { Debug.LogWarning("[Netcode] " + m); return false; }
@@ -55,8 +55,10 @@ public class NetworkManager : MonoBehaviour {
 		if (!IsServer) throw new InvalidOperationException("Not a server");
 		ulong id = nextClientId++; clients.Add(id); Raise(OnClientConnectedCallback, id); return id;
 	}
-	public void AsClient(ulong clientId, Action action) {
-		ulong? previous = sender; sender = clientId; try { action(); } finally { sender = previous; }
+	// Runs action with the client's id on its RPCs; on its own machine, LocalClientId is that id too.
+	public void AsClient(ulong clientId, Action action, bool onItsMachine = false) {
+		var previous = (sender, local); sender = clientId; if (onItsMachine) local = clientId;
+		try { action(); } finally { (sender, local) = previous; }
 	}
 	public void DropServer() {
 		if (!IsClient || IsServer) Warn("DropServer: not a running client");

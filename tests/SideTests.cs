@@ -85,5 +85,7 @@ public class SideTests : GameTest
         HostRoom();
         Do("call RoomCamera RoomCamera.SetCameraTransfrom");
         Assert.Equal(180f, Obj("RoomCamera").transform.eulerAngles.y, 3);
+        Do("join Bob", "as 1 call RoomCamera RoomCamera.SetCameraTransfrom");
+        Assert.Equal(0f, Obj("RoomCamera").transform.eulerAngles.y, 3);
     }
 }
