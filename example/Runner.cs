@@ -243,6 +243,7 @@ public class Runner
     static string Format(object value) => value switch
     {
         null => "null",
+        Material m => m.ToString(),
         Object o => o ? o.name : "null",
         string s => s,
         IEnumerable e => "[" + string.Join(", ", e.Cast<object>().Select(Format)) + "]",

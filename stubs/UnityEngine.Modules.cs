@@ -66,6 +66,8 @@ public class Material : Object {
 	public float GetFloat(string name) => floats.GetValueOrDefault(name);
 	public void SetVector(string name, Vector4 value) => vectors[name] = value;
 	public Vector4 GetVector(string name) => vectors.GetValueOrDefault(name);
+	// The name and every value set, for the host's show command.
+	public override string ToString() => $"{name} {{{string.Join(", ", floats.Select(p => $"{p.Key} = {p.Value:F2}").Concat(vectors.Select(p => $"{p.Key} = {p.Value}")))}}}";
 }
 
 public class Renderer : Component {
