@@ -18,7 +18,6 @@ public class SideTests : GameTest
         Assert.Null(Get<Image>("B_CreatLobby").sprite);
         Assert.Equal(1f, Obj("B_JoinLobby").transform.localScale.x);
         Assert.Null(Get<Image>("B_JoinLobby").sprite);
-        Do("click B_JoinCode");
         Do("call LobbyUI LobbyUI.ButtonDoTween B_JoinCode", "wait 0.3");
         Assert.Equal(1.5f, Obj("B_JoinCode").transform.localScale.x, 3);
     }
