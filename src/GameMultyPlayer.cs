@@ -203,9 +203,10 @@ public class GameMultyPlayer : NetworkBehaviour
     public int GetEnemyNum()
     {
         int enemyNum = 0;
+        Team localTeam = localPlayerdata.playerTeam;
         foreach (PlayerData playerData in playerDataNetworkList)
         {
-            if (playerData.playerTeam != localPlayerdata.playerTeam)
+            if (playerData.playerTeam != localTeam)
             {
                 enemyNum++;
             }
