@@ -177,7 +177,7 @@ public static class Scenes
     }
 
     // The player prefab, kept under an inactive holder as an asset.
-    public static GameObject PlayerPrefab(Transform assets)
+    static GameObject PlayerPrefab(Transform assets)
     {
         GameObject player = Go("Player", assets, typeof(NetworkObject), typeof(CharacterController), typeof(PlayerInput));
         player.tag = "Player";
