@@ -207,6 +207,13 @@ public class Runner
         MethodInfo method = component.GetType().GetMethods().FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == args.Length)
             ?? throw new CommandException($"{parts[0]} has no public {parts[1]} taking {args.Length} arguments");
         object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        // Netcode sends a ServerRpc that requires ownership only from the object's owner.
+        if (method.GetCustomAttribute<ServerRpcAttribute>()?.RequireOwnership == true && component is NetworkBehaviour behaviour
+            && behaviour.OwnerClientId != NetworkManager.Singleton.LocalClientId)
+        {
+            Print($"{target} refused: only the owner can send it");
+            return;
+        }
         object result = method.Invoke(component, values);
         if (result is Task task)
         {
