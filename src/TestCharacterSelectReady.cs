@@ -21,10 +21,18 @@ public class TestCharacterSelectReady : NetworkBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        // Only the server counts and spawns; clients get the object and its values from it.
+        if (!IsServer)
+        {
+            return;
+        }
         // Writing the variable before Spawn sets its initial value; the count is a snapshot and
         // UpdatePlayerNum must be called when it changes.
         playerNum.Value = NetworkManager.Singleton.ConnectedClientsIds.Count;
-        GetComponent<NetworkObject>().Spawn(false);
+        if (!GetComponent<NetworkObject>().IsSpawned)
+        {
+            GetComponent<NetworkObject>().Spawn(false);
+        }
     }
 
     // Update is called once per frame
@@ -33,7 +41,8 @@ public class TestCharacterSelectReady : NetworkBehaviour
         Debug.Log(readyPlayer.Value);  
     }
 
-    [ServerRpc]
+    // The object belongs to the server, so every client must be able to send this.
+    [ServerRpc(RequireOwnership = false)]
     public void SetPlayerReadyServerRpc()
     {
         // Counts ready requests, not distinct players, so repeated calls from one client push it
@@ -44,10 +53,10 @@ public class TestCharacterSelectReady : NetworkBehaviour
 
     }
 
-    [Rpc(SendTo.ClientsAndHost)]
+    [Rpc(SendTo.Server)]
     public void SetPlayerNotReadyRpc()
     {
-        // Sent to clients and host, so each receiver writes the variable, not only the server.
+        // Runs on the server only, which alone writes the variable.
         readyPlayer.Value--;
     }
 

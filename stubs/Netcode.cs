@@ -144,7 +144,7 @@ public class NetworkList<T> : IEnumerable<T> where T : IEquatable<T> {
 	IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
-public enum SendTo { ClientsAndHost }
+public enum SendTo { Server }
 public class ServerRpcAttribute : Attribute { public bool RequireOwnership = true; }
 public class ClientRpcAttribute : Attribute { }
 public class RpcAttribute : Attribute { public RpcAttribute(SendTo target) { } }

@@ -73,7 +73,7 @@ public class SideTests : GameTest
             "call TestCharacterSelectReady TestCharacterSelectReady.SetPlayerReadyServerRpc", "wait 0.1");
         Assert.Equal(1, counter.readyPlayer.Value);
         Assert.Equal("Test", EngineHost.ActiveScene);
-        Do("call TestCharacterSelectReady TestCharacterSelectReady.SetPlayerReadyServerRpc", "wait 0.1");
+        Do("as 1 call TestCharacterSelectReady TestCharacterSelectReady.SetPlayerReadyServerRpc", "wait 0.1");
         Assert.Equal("Game", EngineHost.ActiveScene);
         Assert.Null(GameLobby.Instance.GetRoom());
     }

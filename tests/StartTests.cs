@@ -37,7 +37,6 @@ public class StartTests : GameTest
     public void DirectPanelChecksTheNameThenHostsOrJoins()
     {
         Do("load Test");
-        int thrown = EngineHost.ExceptionCount;
         Do("click B_Host");
         Assert.Equal(new[] { "Please enter anick name" }, Warnings());
         Do("click B_Client");
@@ -53,7 +52,7 @@ public class StartTests : GameTest
         Assert.Equal("Bea", GameMultyPlayer.Instance.GetPlayerName());
         Assert.True(NetworkManager.Singleton.IsHost);
         Assert.False(Active("StartUI"));
-        Assert.Equal(thrown, EngineHost.ExceptionCount);
+        Assert.Equal(0, EngineHost.ExceptionCount);
         Do("call NetworkManager NetworkManager.Shutdown", "load Test", "type Input_PlayerName " + new string('a', 30), "click B_Client");
         Assert.True(NetworkManager.Singleton.IsClient && !NetworkManager.Singleton.IsHost);
         Assert.False(Active("StartUI"));
