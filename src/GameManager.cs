@@ -51,6 +51,15 @@ public class GameManager : NetworkBehaviour
         }
     }
 
+    public override void OnNetworkDespawn()
+    {
+        if (IsServer)
+        {
+            // A later scene load must not reach this GameManager once its scene is gone.
+            NetworkManager.Singleton.SceneManager.OnLoadEventCompleted -= Network_OnLoadEventCompleted;
+        }
+    }
+
     void Network_OnLoadEventCompleted(string sceneName, UnityEngine.SceneManagement.LoadSceneMode loadSceneMode, System.Collections.Generic.List<ulong> clientsCompleted, System.Collections.Generic.List<ulong> clientsTimedOut)
     {
         // One player object per connected client, for every completed scene load event, including

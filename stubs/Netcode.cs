@@ -98,10 +98,16 @@ public class NetworkObject : MonoBehaviour {
 		NetworkManager m = NetworkManager.Singleton;
 		if (m?.IsServer != true) throw new InvalidOperationException("Only the server can spawn");
 		OwnerClientId = owner; isPlayer = player; (manager = m).spawned.Add(this);
-		foreach (NetworkBehaviour b in GetComponentsInChildren<NetworkBehaviour>(true))
-			try { b.OnNetworkSpawn(); } catch (Exception e) { Debug.LogException(e); }
+		Each(b => b.OnNetworkSpawn());
 	}
-	internal void Despawn() { manager?.spawned.Remove(this); manager = null; }
+	void Each(Action<NetworkBehaviour> action) {
+		foreach (NetworkBehaviour b in GetComponentsInChildren<NetworkBehaviour>(true))
+			try { action(b); } catch (Exception e) { Debug.LogException(e); }
+	}
+	internal void Despawn() {
+		if (manager is null) return;
+		Each(b => b.OnNetworkDespawn()); manager.spawned.Remove(this); manager = null;
+	}
 	void OnDestroy() => Despawn();
 }
 
@@ -114,6 +120,7 @@ public abstract class NetworkBehaviour : MonoBehaviour {
 	public ulong OwnerClientId => NetworkObject ? NetworkObject.OwnerClientId : 0;
 	public bool IsOwner => NetworkManager && NetworkObject?.IsSpawned == true && OwnerClientId == NetworkManager.LocalClientId;
 	public virtual void OnNetworkSpawn() { }
+	public virtual void OnNetworkDespawn() { }
 }
 
 public enum NetworkVariableReadPermission { Everyone }

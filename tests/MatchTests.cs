@@ -26,6 +26,9 @@ public class MatchTests : GameTest
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.Equal(50f, AnnMoves.rotationSpeed_H);
         Assert.Equal(0, EngineHost.ExceptionCount);
+        Do("load Test", "call TestCharacterSelectReady TestCharacterSelectReady.SetPlayerReadyServerRpc",
+            "as 1 call TestCharacterSelectReady TestCharacterSelectReady.SetPlayerReadyServerRpc", "wait 0.1");
+        Assert.Equal(2, EngineHost.Objects().Count(o => o.GetComponent<PlayerValue>()));
     }
 
     [Fact]
