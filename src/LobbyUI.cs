@@ -93,11 +93,12 @@ public class LobbyUI : MonoBehaviour
             lobbyTransform.gameObject.SetActive(true);
             lobbyTransform.GetComponent<LobbyListSingleUI>().SetLobby(lobby);
         }
-        // An empty list disables quick join and join-by-code alike.
+        // An empty list disables quick join. Join-by-code stays open, since private rooms are never
+        // listed.
         if (lobbyList.Count == 0)
         {
             T_Noroomfound.SetActive(true);
-            B_JoinCode.interactable = false;
+            B_JoinCode.interactable = true;
             B_JoinLobby.interactable = false;
         }
         else

@@ -38,7 +38,7 @@ public class LobbyTests : GameTest
         Assert.True(AuthenticationService.Instance.IsSignedIn);
         Assert.True(Active("T_Noroomfound"));
         Assert.False(Get<Button>("B_JoinLobby").interactable);
-        Assert.False(Get<Button>("B_JoinCode").interactable);
+        Assert.True(Get<Button>("B_JoinCode").interactable);
         Do("room Oak", "room Den private", "room Full");
         for (int i = 0; i < 3; i++)
         {
@@ -90,7 +90,9 @@ public class LobbyTests : GameTest
     public void JoinByCodeTakesPrivateRoomsAndRefusesWrongCodes()
     {
         ToLobby();
-        Do("room Den private", "type Input_RoomCode NOPE00", "click B_JoinWithCode");
+        Do("room Den private", "wait 3", "click B_JoinCode", "wait 0.5");
+        Assert.Equal(1f, Obj("JoinCodeUI").transform.localScale.x);
+        Do("type Input_RoomCode NOPE00", "click B_JoinWithCode");
         Assert.Null(GameLobby.Instance.GetRoom());
         Assert.False(NetworkManager.Singleton.IsClient);
         Do("type Input_RoomCode " + runner.LastRoomCode, "click B_JoinWithCode");
