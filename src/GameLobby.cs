@@ -161,7 +161,7 @@ public class GameLobby : MonoBehaviour
             // A local scene load, run only on the host side.
             Loader.Load(Loader.Scene.Room);
         }
-        catch (LobbyServiceException ex)
+        catch (Exception ex) when (ex is LobbyServiceException || ex is RelayServiceException)
         {
             Debug.Log(ex);
             OnCreatLobbyFailed?.Invoke(this,EventArgs.Empty);
@@ -186,9 +186,11 @@ public class GameLobby : MonoBehaviour
 
             GameMultyPlayer.Instance.StartClient();
         }
-        catch (LobbyServiceException ex)
+        catch (Exception ex) when (ex is LobbyServiceException || ex is RelayServiceException)
         {
             Debug.Log(ex);
+            // A lobby joined before its relay failed is left again, so listing goes on.
+            LeaveLobby();
             OnQuickJoinFailed?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -208,9 +210,11 @@ public class GameLobby : MonoBehaviour
 
         GameMultyPlayer.Instance.StartClient();
         }
-        catch (LobbyServiceException ex)
+        catch (Exception ex) when (ex is LobbyServiceException || ex is RelayServiceException)
         {
             Debug.Log(ex);
+            // A lobby joined before its relay failed is left again, so listing goes on.
+            LeaveLobby();
             OnJoinFailed?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -232,9 +236,11 @@ public class GameLobby : MonoBehaviour
 
             Debug.Log("加入 Lobby ID: " + lobbyId + ", 加入Relay ID: " + relayJoinCode);
         }
-        catch (LobbyServiceException ex)
+        catch (Exception ex) when (ex is LobbyServiceException || ex is RelayServiceException)
         {
             Debug.LogError(ex);
+            // A lobby joined before its relay failed is left again, so listing goes on.
+            LeaveLobby();
             OnJoinFailed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -87,6 +87,23 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
+    public void QuickJoinLeavesTheRoomAgainWhenItsRelayIsFull()
+    {
+        ToLobby();
+        Do("room Oak", "wait 3");
+        var oak = LobbyService.Instance.QueryLobbiesAsync(null).Result.Results[0];
+        for (int i = 0; i < 3; i++)
+        {
+            RelayService.Instance.JoinAllocationAsync(oak.Data["RelayJoinCode"].Value).Wait();
+        }
+        Do("click B_JoinLobby");
+        Assert.Null(GameLobby.Instance.GetRoom());
+        Assert.Single(oak.Players);
+        Assert.False(NetworkManager.Singleton.IsClient);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    [Fact]
     public void JoinByCodeTakesPrivateRoomsAndRefusesWrongCodes()
     {
         ToLobby();
