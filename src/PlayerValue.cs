@@ -100,7 +100,11 @@ public class PlayerValue : NetworkBehaviour
 
     public override void OnNetworkSpawn()
     {
-        playerTeam.Value = GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerTeam;
+        // The team is the server's to write; clients receive it.
+        if (IsServer)
+        {
+            playerTeam.Value = GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerTeam;
+        }
         if(IsOwner)
         {
             playerUI.SetNameUI(GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerName);
