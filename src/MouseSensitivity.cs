@@ -36,8 +36,9 @@ public class MouseSensitivity : MonoBehaviour
     /// <param name="value">滑鼠靈敏度</param>
     public void SetSensitivity(float value = 50)
     {
-        // Stores the value without clamping; only the input field path clamps to the slider range.
         sensitivity = value;
+        // The slider and field show the new value too.
+        Initialize();
         OnMouseSensitivityChanged?.Invoke(sensitivity);
     }
 
