@@ -93,18 +93,17 @@ public class LobbyUI : MonoBehaviour
             lobbyTransform.gameObject.SetActive(true);
             lobbyTransform.GetComponent<LobbyListSingleUI>().SetLobby(lobby);
         }
-        // An empty list disables quick join. Join-by-code stays open, since private rooms are never
-        // listed.
+        // Join-by-code stays open, since private rooms are never listed.
+        B_JoinCode.interactable = true;
+        // An empty list disables quick join.
         if (lobbyList.Count == 0)
         {
             T_Noroomfound.SetActive(true);
-            B_JoinCode.interactable = true;
             B_JoinLobby.interactable = false;
         }
         else
         {
             T_Noroomfound.SetActive(false);
-            B_JoinCode.interactable = true;
             B_JoinLobby.interactable = true;
         }
 
