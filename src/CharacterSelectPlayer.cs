@@ -24,7 +24,7 @@ public class CharacterSelectPlayer : MonoBehaviour
     }
 
     private void Start() {
-        GameMultyPlayer.Instance.OnPlayerDataNetworkListChanged += GameMultyPlayer_OnPlayersDataNetworkListChanged;
+        GameMultyPlayer.Instance.OnPlayerDataNetworkListChanged += GameMultyPlayer_OnPlayerDataNetworkListChanged;
         CharacterSelectReady.instance.OnReadyChanged += CharacterSelectReady_OnReadyChanged;
         UpdatePlayer();
     }
@@ -34,7 +34,7 @@ public class CharacterSelectPlayer : MonoBehaviour
         UpdatePlayer();
     }
 
-    private void GameMultyPlayer_OnPlayersDataNetworkListChanged(object sender, System.EventArgs e)
+    private void GameMultyPlayer_OnPlayerDataNetworkListChanged(object sender, System.EventArgs e)
     {
         UpdatePlayer();
 
@@ -72,6 +72,6 @@ public class CharacterSelectPlayer : MonoBehaviour
     }
 
     private void OnDestroy() {
-        GameMultyPlayer.Instance.OnPlayerDataNetworkListChanged -= GameMultyPlayer_OnPlayersDataNetworkListChanged;
+        GameMultyPlayer.Instance.OnPlayerDataNetworkListChanged -= GameMultyPlayer_OnPlayerDataNetworkListChanged;
     }
 }

@@ -7,7 +7,7 @@ public class DoTween_Button : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 {
     private Button button;
     private Image image;
-    private Vector3 originalScel;
+    private Vector3 originalScale;
     private Sprite originalSprite;
     [SerializeField] private Sprite selectSprite;
 
@@ -19,7 +19,7 @@ public class DoTween_Button : MonoBehaviour, IPointerEnterHandler, IPointerExitH
     {
         button = GetComponent<Button>();
         image = GetComponent<Image>();
-        originalScel = transform.localScale;
+        originalScale = transform.localScale;
         originalSprite = image.sprite;
     }
 
@@ -40,6 +40,6 @@ public class DoTween_Button : MonoBehaviour, IPointerEnterHandler, IPointerExitH
         if (!button.interactable) return;
       
         image.sprite = originalSprite;
-        transform.DOScale(originalScel, 0.1f);
+        transform.DOScale(originalScale, 0.1f);
     }
 }

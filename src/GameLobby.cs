@@ -18,7 +18,7 @@ using UnityEngine;
 public class GameLobby : MonoBehaviour
 {
     private Lobby joinedLobby;
-    private float hartbeatTimer;
+    private float heartbeatTimer;
     private float listLobbyTimer;
     public static GameLobby Instance { get; private set; }
 
@@ -61,7 +61,7 @@ public class GameLobby : MonoBehaviour
 
     private void Update()
     {
-        HandleHartbeat();
+        HandleHeartbeat();
         HandlePeriodicListLobbies();
     }
 
@@ -83,18 +83,18 @@ public class GameLobby : MonoBehaviour
         
     }
 
-    private void HandleHartbeat()
+    private void HandleHeartbeat()
     {
         // Only the host pings. The Lobby service treats a lobby as inactive when its host stops
         // sending heartbeats.
         if (IsLobbyHost())
         {
-            hartbeatTimer -= Time.deltaTime;
-            if (hartbeatTimer <= 0f)
+            heartbeatTimer -= Time.deltaTime;
+            if (heartbeatTimer <= 0f)
             {
                 // Ping on the first host frame, then every 15 seconds.
-                float hartbeatTimerMax = 15f;
-                hartbeatTimer = hartbeatTimerMax;
+                float heartbeatTimerMax = 15f;
+                heartbeatTimer = heartbeatTimerMax;
                 LobbyService.Instance.SendHeartbeatPingAsync(joinedLobby.Id);
             }
         }

@@ -49,11 +49,11 @@ public class GameUI : MonoBehaviour
 
 	public void ShowWinMessage(string team)
 	{
-		GameObject P_WannerObj = Instantiate(P_Winner, transform);
+		GameObject P_WinnerObj = Instantiate(P_Winner, transform);
 		// Each call adds its own popup, and each popup removes itself three seconds after it
 		// appears.
-		Destroy(P_WannerObj, 3);
-		P_WannerObj.GetComponentInChildren<TextMeshProUGUI>().text = team.ToString() + "得分";
+		Destroy(P_WinnerObj, 3);
+		P_WinnerObj.GetComponentInChildren<TextMeshProUGUI>().text = team.ToString() + "得分";
 	}
 
 	public void EnableCursor()

@@ -49,8 +49,8 @@ public class PlayerValue : NetworkBehaviour
             {
                 GameManager.Instance.localPlayer = transform;
 
-                MouseSensitivity[] mouseSensitivitys = FindObjectsOfType<MouseSensitivity>();
-                foreach(var value in mouseSensitivitys)
+                MouseSensitivity[] mouseSensitivities = FindObjectsOfType<MouseSensitivity>();
+                foreach(var value in mouseSensitivities)
                 {
                     value.SetSensitivity(50);
                 }
@@ -115,7 +115,7 @@ public class PlayerValue : NetworkBehaviour
         return playerData;
     }
 
-    void OnNickNameChang(FixedString64Bytes oldName, FixedString64Bytes newName)
+    void OnNickNameChanged(FixedString64Bytes oldName, FixedString64Bytes newName)
     {
         Debug.Log($"Player name {oldName} change name to {newName}");
         playerUI.SetNameUI(newName);

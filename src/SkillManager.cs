@@ -11,7 +11,7 @@ public class SkillManager : MonoBehaviour
     [SerializeField]
     private GameObject body;
 
-    private List<Material> originalMaterialss = new List<Material>();
+    private List<Material> originalMaterials = new List<Material>();
     private List<SkinnedMeshRenderer> renderers = new List<SkinnedMeshRenderer>();
 
     // Start is called before the first frame update
@@ -58,7 +58,7 @@ public class SkillManager : MonoBehaviour
     void StartNinja()
     {
         // Lists are cleared so a second cast does not fade renderers from an earlier body twice.
-        originalMaterialss.Clear();
+        originalMaterials.Clear();
         renderers.Clear();
         renderers.AddRange(body.GetComponentsInChildren<SkinnedMeshRenderer>());
         foreach (var renderer in renderers)

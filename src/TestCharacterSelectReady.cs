@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class TestCharacterSelectReady : NetworkBehaviour
 {
-    public static TestCharacterSelectReady Instans { private set; get; }
+    public static TestCharacterSelectReady Instance { private set; get; }
 
     public NetworkVariable<int> playerNum;
 
@@ -15,7 +15,7 @@ public class TestCharacterSelectReady : NetworkBehaviour
 
     private void Awake()
     {
-        Instans = this;
+        Instance = this;
     }
 
     // Start is called before the first frame update
