@@ -11,10 +11,10 @@ namespace DissolveExample
         {
             // Gathers materials from this object and all its children. Renderer.materials returns
             // per-renderer instances, so shared materials elsewhere stay untouched.
-            var materialsCD = GetComponentsInChildren<Renderer>();
-            for (int i = 0; i < materialsCD.Length; i++)
+            var renderers = GetComponentsInChildren<Renderer>();
+            for (int i = 0; i < renderers.Length; i++)
             {
-                materials.AddRange(materialsCD[i].materials);
+                materials.AddRange(renderers[i].materials);
             }
         }
 

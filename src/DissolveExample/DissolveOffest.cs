@@ -10,10 +10,10 @@ namespace DissolveExample
         void Start()
         {
             // Only renderers on this object are used, not its children.
-            var materialsCD = GetComponents<Renderer>();
-            for (int i = 0; i < materialsCD.Length; i++)
+            var renderers = GetComponents<Renderer>();
+            for (int i = 0; i < renderers.Length; i++)
             {
-                materials.AddRange(materialsCD[i].materials);
+                materials.AddRange(renderers[i].materials);
             }
         }
 
