@@ -53,7 +53,7 @@ public class GameUI : MonoBehaviour
 		// Each call adds its own popup, and each popup removes itself three seconds after it
 		// appears.
 		Destroy(P_WinnerObj, 3);
-		P_WinnerObj.GetComponentInChildren<TextMeshProUGUI>().text = team.ToString() + "得分";
+		P_WinnerObj.GetComponentInChildren<TextMeshProUGUI>().text = team + "得分";
 	}
 
 	public void EnableCursor()

@@ -41,8 +41,7 @@ public class PlayerValue : NetworkBehaviour
 
             playerMovement = GetComponent<PlayerMovement>();
 
-            var name = playerData.playerName;
-            this.name = name.ToString();
+            this.name = playerData.playerName.ToString();
             gameObject.name = this.name;
 
             if(IsOwner)

@@ -77,13 +77,13 @@ public class Player_Input : NetworkBehaviour
     
     public void Jump(InputAction.CallbackContext callback)
     {
-        jumpPressed = callback.performed? true : false;
+        jumpPressed = callback.performed;
     }
 
     public void Run(InputAction.CallbackContext callback)
     {
         if(runState == RunState.holed){
-            RunPressed = callback.performed? true : false;
+            RunPressed = callback.performed;
         }
         else
         {
