@@ -99,14 +99,15 @@ public class PlayerValue : NetworkBehaviour
 
     public override void OnNetworkSpawn()
     {
+        PlayerData ownerData = GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId);
         // The team is the server's to write; clients receive it.
         if (IsServer)
         {
-            playerTeam.Value = GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerTeam;
+            playerTeam.Value = ownerData.playerTeam;
         }
         if(IsOwner)
         {
-            playerUI.SetNameUI(GameMultyPlayer.Instance.GetPlayerDataFromClientId(OwnerClientId).playerName);
+            playerUI.SetNameUI(ownerData.playerName);
         }
     }
 
